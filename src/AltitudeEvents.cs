@@ -37,8 +37,8 @@ public class AltitudeEvents : MonoBehaviour
     bool spawnWavesStart;
 
     /// <summary>
-    /// Filled elsewhere; must be non-empty before asteroid waves start, since spawning picks a
-    /// random index into it.
+    /// Filled in Start from the asteroid prefabs' own positions; spawning picks a random index
+    /// into it.
     /// </summary>
     [HideInInspector] public Vector3[] asteroidsStartPositions;
 
@@ -47,6 +47,7 @@ public class AltitudeEvents : MonoBehaviour
         gameScriptReference = GameObject.Find("GameController").GetComponent<gameScript>();
         ambientColor1 = new Color(.64f, .64f, .64f);
         ambientColor2 = new Color(.365f, .365f, .365f);
+        asteroidsStartPositions = System.Array.ConvertAll(asteroids, asteroid => asteroid.transform.position);
 
         airBalloon.SetActive(false);
         airBalloonAudio.SetActive(false);
