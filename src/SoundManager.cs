@@ -183,12 +183,11 @@ public class SoundManager : MonoBehaviour {
         }
     	var sound = rubbleSound1;
     	var pitch = 1.1f;
-        // Both branches pick rubbleSound1, so rubbleSound2 never plays here. Only the pitch
-        // varies.
+        // One coin toss picks which of the two rubble clips plays, another the pitch.
         if(Random.value < 0.5) {
 		    sound = rubbleSound1;
 		} else {
-		    sound = rubbleSound1;
+		    sound = rubbleSound2;
 		}
         if(Random.value < 0.5) {
 		    pitch = 1.1f;
