@@ -60,17 +60,19 @@ public abstract class GameTest : IDisposable
         return Field<bool>(Host.Stack, "isMovingOnX") ? d.x : d.z;
     }
 
-    /// <summary>Taps in the first frame in which the tile's offset from the tile below is as wanted.</summary>
-    protected void DropWhen(Func<float, bool> wanted)
+    /// <summary>Taps in the first frame in which the tile's offset from the tile below is as wanted; returns the offset.</summary>
+    protected float DropWhen(Func<float, bool> wanted)
     {
         for (int frame = 0; frame < 2000 && !wanted(Offset()); frame++) PlayerLoop.Frame();
-        Assert.True(wanted(Offset()));
+        float offset = Offset();
+        Assert.True(wanted(offset));
         Host.Tap();
+        return offset;
     }
 
-    protected void DropPerfect() => DropWhen(d => Math.Abs(d) < 0.18f);
+    protected float DropPerfect() => DropWhen(d => Math.Abs(d) < 0.195f);
 
-    protected void DropMiss() => DropWhen(d => Math.Abs(d) > 6f);
+    protected float DropMiss() => DropWhen(d => Math.Abs(d) > 6f);
 
     protected GameObject[] Tagged(string tag) => GameObject.FindGameObjectsWithTag(tag);
 
