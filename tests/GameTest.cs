@@ -43,6 +43,17 @@ public abstract class GameTest : IDisposable
         return Start();
     }
 
+    /// <summary>Starts with 70 diamonds and this best height, and climbs to it.</summary>
+    protected string StartFromTheBestHeight(int bestHeight, float seconds)
+    {
+        StartWith(d =>
+        {
+            d.diamonds = 70;
+            d.bestHeight = bestHeight;
+        });
+        return Run("startFromTheBestHeight\nwait " + seconds);
+    }
+
     /// <summary>Runs the commands, one a line, and returns the last status line.</summary>
     protected string Run(string commands) => commands.Split('\n').Select(Host.Execute).ToList().Last();
 

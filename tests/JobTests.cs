@@ -35,6 +35,17 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void StartCommandShowsTheMenuThenPlay()
+    {
+        Start();
+        Assert.Contains("panels: menu", Host.Status());
+        string[] lines = "playGame\nwait 0.8\ntap\nwait 1\ntap".Split('\n').Select(Host.Execute).ToArray();
+        Assert.Equal(new[] { "score 0", "score 0", "score 1", "score 1", "score 2" }, lines.Select(l => l.Substring(0, 7)));
+        Assert.DoesNotContain("menu", lines[4]);
+        Assert.StartsWith("error: unknown command 'jump'", Host.Execute("jump"));
+    }
+
+    [Fact]
     public void Job02_PlayTrimsRegrowsScoresAndClimbs()
     {
         Start();
@@ -125,13 +136,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job06_StartFromTheBestHeightLiftsTheStackAndAddsToIt()
     {
-        StartWith(d =>
-        {
-            d.diamonds = 70;
-            d.bestHeight = 40;
-        });
-        Assert.Contains("diamonds 0", Run("startFromTheBestHeight"));
-        Host.Wait(6);
+        Assert.Contains("diamonds 0", StartFromTheBestHeight(40, 6));
 
         Assert.True(Host.Game.inGame());
         Near(36f, Host.Stack.transform.position.y, 0.2f);
@@ -229,13 +234,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job10_AltitudeSwitchesSceneryAndSpawnsAsteroids()
     {
-        StartWith(d =>
-        {
-            d.diamonds = 70;
-            d.bestHeight = 700;
-        });
-        Run("startFromTheBestHeight");
-        Host.Wait(9);
+        StartFromTheBestHeight(700, 9);
 
         AltitudeEvents altitude = Host.Altitude;
         Near(657.6f, Camera.main.transform.position.y, 0.2f);
@@ -254,12 +253,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job11_PlanetRubbleIsPulledIntoThePlanet()
     {
-        StartWith(d =>
-        {
-            d.diamonds = 70;
-            d.bestHeight = 700;
-        });
-        Run("startFromTheBestHeight\nwait 9");
+        StartFromTheBestHeight(700, 9);
         DropWhen(d => d > 1f && d < 1.4f);
         GameObject rubble = Tagged("Rubble").Single();
         Assert.NotNull(rubble.GetComponent<RubbleScriptForJupiter>());
@@ -276,12 +270,7 @@ public class JobTests : GameTest
         Host.Wait(10);
         Assert.True(rubble == null && missed == null);
 
-        StartWith(d =>
-        {
-            d.diamonds = 70;
-            d.bestHeight = 1100;
-        });
-        Run("startFromTheBestHeight\nwait 10");
+        StartFromTheBestHeight(1100, 10);
         DropWhen(d => d > 1f && d < 1.4f);
         rubble = Tagged("Rubble").Single();
         Host.Wait(0.1f);
@@ -297,12 +286,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job12_TheLastTileCompletesTheGameIntoTheBlackHole()
     {
-        StartWith(d =>
-        {
-            d.diamonds = 70;
-            d.bestHeight = 1821;
-        });
-        Run("startFromTheBestHeight\nwait 12");
+        StartFromTheBestHeight(1821, 12);
         Assert.True(Host.Game.inGame());
         Assert.Equal(Host.Sound.blackHoleSound, Host.Sound.blackHoleAudioSource.clip);
         DropPerfect();
