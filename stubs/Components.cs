@@ -15,7 +15,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        [NonSerialized] public Vector3 velocity;
+        [NonSerialized] internal Vector3 velocity;
         [NonSerialized] Vector3 force, push;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -90,7 +90,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool loop;
-        public float duration = 1f;
+        internal float duration = 1f;
         public float startSpeed = 5f;
         public Color startColor = Color.white;
         public float gravityModifier;
