@@ -84,8 +84,7 @@ public class GameHost
         }
         catch (TargetInvocationException e)
         {
-            PlayerLoop.Exceptions.Add(e.InnerException);
-            Console.WriteLine(e.InnerException);
+            PlayerLoop.Report(e.InnerException);
         }
         PlayerLoop.Frame();
     }
