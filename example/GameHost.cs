@@ -65,6 +65,7 @@ public class GameHost
         }
         else if (Buttons.Contains(words[0]) && Target(words[0]).GetType().GetMethod(words[0]).GetParameters().Length == words.Length - 1)
         {
+            if (!Shown(words[0])) return "error: the button '" + words[0] + "' isn't shown";
             Press(words[0], words.Skip(1).ToArray());
         }
         else
@@ -94,11 +95,21 @@ public class GameHost
         return new MonoBehaviour[] { Achievements, SoundButton, ShareAndRate, Game }.First(mb => mb.GetType().GetMethod(button) != null);
     }
 
+    // The menu and game-over panels stay active and fade in and out through their animators.
+    bool GameOverShown => Game.gameOverPanel.activeSelf && (Game.gameOverPanelAnimator.GetBool("showBlack") || Game.gameOverPanelAnimator.GetBool("showWhite"));
+
+    /// <summary>Whether the button shows: the undo and the game-over panel's video are objects of their own; the other buttons always count as shown.</summary>
+    bool Shown(string button)
+    {
+        if (button == "reverseTile") return Game.reverseTileButton.activeInHierarchy;
+        if (button == "ShowRewardedAd") return GameOverShown && Game.gameOverPanel.transform.Find("video").gameObject.activeInHierarchy;
+        return true;
+    }
+
     /// <summary>What the screen shows.</summary>
     public string Status()
     {
-        // The menu and game-over panels stay active and fade in and out through their animators.
-        bool gameOver = Game.gameOverPanel.activeSelf && (Game.gameOverPanelAnimator.GetBool("showBlack") || Game.gameOverPanelAnimator.GetBool("showWhite"));
+        bool gameOver = GameOverShown;
         var panels = new[]
         {
             ("menu", Game.menuPanel.activeSelf && Game.menuPanelAnimator.GetBool("show")), ("game over", gameOver),
@@ -106,10 +117,12 @@ public class GameHost
             ("shop", Game.shopPanel.activeSelf), ("game complete", Game.gameCompletePanel.activeSelf),
             ("score", Game.scorePanel.activeSelf), ("diamonds", Game.diamondPanel.activeSelf),
         };
+        string[] buttons = new[] { ("undo", "reverseTile"), ("video", "ShowRewardedAd") }.Where(b => Shown(b.Item2)).Select(b => b.Item1).ToArray();
         GameObject tile = Game.newStack == null || Stack == null ? null : Stack.MovingTile;
         return "score " + Game.scoreText.text + " | " + Game.bestScoreText.text + " | diamonds " + Game.diamondText.text
             + " | reverse cost " + Game.reversTileDiamondCost.text + (gameOver && Game.newRecord.gameObject.activeSelf ? " | new record" : "")
             + " | panels: " + string.Join(", ", panels.Where(p => p.Item2).Select(p => p.Item1))
+            + (buttons.Length == 0 ? "" : " | buttons: " + string.Join(", ", buttons))
             + " | camera y " + Camera.main.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture)
             + (tile == null ? " | no moving tile" : " | tile " + tile.transform.localPosition + " size " + tile.transform.localScale);
     }

@@ -121,16 +121,18 @@ public class JobTests : GameTest
         DropPerfect();
         Host.Wait(0.1f);
         Assert.False(Host.Game.reverseTileButton.activeSelf);
+        Assert.Equal("error: the button 'reverseTile' isn't shown", Host.Execute("reverseTile"));
+        Assert.StartsWith("score 1 | BEST 1 | diamonds 3 | reverse cost 1", Host.Status());
         DropPerfect();
         DropPerfect();
         Host.Wait(0.1f);
-        Assert.True(Host.Game.reverseTileButton.activeSelf);
+        Assert.Contains("buttons: undo", Host.Status());
 
         Assert.StartsWith("score 2 | BEST 3 | diamonds 2 | reverse cost 2", Run("reverseTile"));
         Near(2 * 0.9f, Moving.transform.localPosition.y);
         Assert.StartsWith("score 1 | BEST 3 | diamonds 0 | reverse cost 3", Run("reverseTile"));
         DropPerfect();
-        Assert.StartsWith("score 2 | BEST 2 | diamonds 0 | reverse cost 3", Run("reverseTile"));
+        Assert.StartsWith("score 2 | BEST 2 | diamonds 0 | reverse cost 3", Run("wait 0.1\nreverseTile"));
     }
 
     [Fact]
@@ -359,9 +361,12 @@ public class JobTests : GameTest
         Assert.False(shown.IsLoaded());
         Assert.True(Field<InterstitialAd>(Host.Game, "interstitial").IsLoaded());
 
+        Assert.StartsWith("error: the button 'ShowRewardedAd' isn't shown", Host.Execute("ShowRewardedAd"));
         DropMiss();
+        Assert.Contains("video", Host.Status());
         Assert.Contains("diamonds 20", Run("ShowRewardedAd"));
-        Assert.False(Host.Game.gameOverPanel.transform.Find("video").gameObject.activeSelf);
+        Assert.DoesNotContain("video", Host.Status());
+        Assert.StartsWith("error: the button 'ShowRewardedAd' isn't shown", Host.Execute("ShowRewardedAd"));
         Start();
         Assert.Equal(20, DataController.data.diamonds);
     }
