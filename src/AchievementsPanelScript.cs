@@ -102,70 +102,91 @@ public class AchievementsPanelScript : MonoBehaviour {
             if (previousBestHeight > 44) {
                 airBalloonQuestionMark.SetActive(false);
                 airBalloon.SetActive(true);
+                changeGraphicAlpha(airBalloon, 0.8f);
             }
 
             if (previousBestHeight > 85) {
                 helicopterQuestionMark.SetActive(false);
                 helicopter.SetActive(true);
+                changeGraphicAlpha(helicopter, 0.8f);
             }
 
             if (previousBestHeight > 153) {
                 planeQuestionMark.SetActive(false);
                 plane.SetActive(true);
+                changeGraphicAlpha(plane, 0.8f);
             }
 
             if (previousBestHeight > 217) {
                 ISSQuestionMark.SetActive(false);
                 ISS.SetActive(true);
+                changeGraphicAlpha(ISS, 0.8f);
                 ISSText.SetActive(true);
+                changeGraphicAlpha(ISSText, 1f);
             }
 
             if (previousBestHeight > 279) {
                 MoonQuestionMark.SetActive(false);
                 Moon.SetActive(true);
+                changeGraphicAlpha(Moon, 0.8f);
                 MoonText.SetActive(true);
+                changeGraphicAlpha(MoonText, 1f);
             }
 
             if (previousBestHeight > 470) {
                 MarsQuestionMark.SetActive(false);
                 Mars.SetActive(true);
+                changeGraphicAlpha(Mars, 0.8f);
                 MarsText.SetActive(true);
+                changeGraphicAlpha(MarsText, 1f);
             }
 
             if (previousBestHeight > 668) {
                 AsteroidsQuestionMark.SetActive(false);
                 Asteroids.SetActive(true);
+                changeGraphicAlpha(Asteroids, 0.8f);
                 AsteroidsText.SetActive(true);
+                changeGraphicAlpha(AsteroidsText, 1f);
             }
 
             if (previousBestHeight > 694) {
                 JupiterQuestionMark.SetActive(false);
                 Jupiter.SetActive(true);
+                changeGraphicAlpha(Jupiter, 0.8f);
                 JupiterText.SetActive(true);
+                changeGraphicAlpha(JupiterText, 1f);
             }
 
             if (previousBestHeight > 990) {
                 SaturnQuestionMark.SetActive(false);
                 Saturn.SetActive(true);
+                changeGraphicAlpha(Saturn, 0.8f);
                 SaturnText.SetActive(true);
+                changeGraphicAlpha(SaturnText, 1f);
             }
 
             if (previousBestHeight > 1252) {
                 UranusQuestionMark.SetActive(false);
                 Uranus.SetActive(true);
+                changeGraphicAlpha(Uranus, 0.8f);
                 UranusText.SetActive(true);
+                changeGraphicAlpha(UranusText, 1f);
             }
 
             if (previousBestHeight > 1504.5f) {
                 NeptuneQuestionMark.SetActive(false);
                 Neptune.SetActive(true);
+                changeGraphicAlpha(Neptune, 0.8f);
                 NeptuneText.SetActive(true);
+                changeGraphicAlpha(NeptuneText, 1f);
             }
 
             if (previousBestHeight > 1752.5f) {
                 BlackHoleQuestionMark.SetActive(false);
                 BlackHole.SetActive(true);
+                changeGraphicAlpha(BlackHole, 0.8f);
                 BlackHoleText.SetActive(true);
+                changeGraphicAlpha(BlackHoleText, 1f);
             }
 
 
@@ -355,6 +376,17 @@ public class AchievementsPanelScript : MonoBehaviour {
         tex.color = tempColor;
         go.SetActive(true);
         return tex;
+    }
+
+    /// <summary>
+    /// Sets a milestone shown on an earlier opening to the alpha its fade-in ends at, since closing
+    /// the panel stops that fade wherever it is.
+    /// </summary>
+    void changeGraphicAlpha(GameObject go, float alpha) {
+        Graphic graphic = go.GetComponent<Graphic>();
+        Color tempColor = graphic.color;
+        tempColor.a = alpha;
+        graphic.color = tempColor;
     }
 
     /// <summary>

@@ -202,6 +202,16 @@ public class JobTests : GameTest
         Assert.True(panel.helicopterQuestionMark.activeSelf && panel.MoonQuestionMark.activeSelf);
         Start();
         Assert.Equal((0, 0, 0), (DataController.data.bestHeight, DataController.data.previousBestHeight, DataController.data.bestScore));
+
+        // Closed while the ISS fades in, the panel shows it in full on the next opening.
+        StartWith(d =>
+        {
+            d.bestHeight = 300;
+            d.previousBestHeight = 210;
+        });
+        panel = Host.Achievements;
+        Run("showAchievements\nwait 0.5\nexitAchievements\nshowAchievements");
+        Assert.Equal((0.8f, 1f), (panel.ISS.GetComponent<Image>().color.a, panel.ISSText.GetComponent<Text>().color.a));
     }
 
     [Fact]
