@@ -219,8 +219,8 @@ public class AltitudeEvents : MonoBehaviour
             {
                 cosmicSoundPlay = true;
                 gameScriptReference.soundManager.PlayCosmicSound();
-                gameScriptReference.soundManager.changeCosmicSoundVolume(1);
             }
+            gameScriptReference.soundManager.changeCosmicSoundVolume(1);
         } else if (transform.localPosition.y < 232)
         {
             if (cosmicSoundPlay)
