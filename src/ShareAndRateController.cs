@@ -25,6 +25,7 @@ public class ShareAndRateController : ManagerBase {
         screenImage.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenImage.Apply();
         var imageBytes = screenImage.EncodeToPNG();
+        Destroy(screenImage);
 
         // Does nothing if the folder exists; needed so the write does not fail on first use.
         Directory.CreateDirectory(Application.persistentDataPath + "/shareScreenshot");
