@@ -41,12 +41,6 @@ public class ColorTile : MonoBehaviour
     float prevT;
     int colorStartIndex;
     int colorEndIndex;
-    /// <summary>
-    /// The constructor is empty. Unity creates MonoBehaviours itself, and setup happens in Awake.
-    /// </summary>
-    public ColorTile()
-    {
-    }
     void Awake()
     {
         // This needs a Stack component on the same GameObject. Its ScoreCount is used whenever a
@@ -169,7 +163,7 @@ public class ColorTile : MonoBehaviour
             t = Mathf.PingPong(index * f, 0.99f);
         else
             t = Mathf.PingPong(stackScript.ScoreCount * f, 0.99f);
-        Color32 pickedColor = Lerp4(gameColors, t);
+        Color32 pickedColor = LerpPalette(gameColors, t);
         // Tiles with several materials, such as the textured themes, get every material tinted the
         // same. Reading .materials hands out per-renderer instances, so the shared assets are left
         // unchanged.
@@ -194,7 +188,7 @@ public class ColorTile : MonoBehaviour
             t = Mathf.Abs(Mathf.Sin(index * f));
         else
             t = Mathf.Abs(Mathf.Sin(stackScript.ScoreCount * f));
-        Color32 pickedColor = Lerp4(gameColors, t);
+        Color32 pickedColor = LerpPalette(gameColors, t);
         if (meshRenderer.materials.Length > 1)
             for (int j = 0; j < meshRenderer.materials.Length; j++)
                 meshRenderer.materials[j].color = pickedColor;
@@ -208,7 +202,7 @@ public class ColorTile : MonoBehaviour
     /// the second index falls outside it. Example: with 5 colours and t = 0.6, colorT = 2.4, so the
     /// result is 40% of the way from entry 2 to entry 3.
     /// </summary>
-    Color32 Lerp4(Color32[] gameColors, float t)
+    Color32 LerpPalette(Color32[] gameColors, float t)
     {
         // At exactly 1.0, colorT equals Length - 1 and the next entry would be read past the end,
         // so t is pulled back just below the top. The PingPong callers cap at 0.99 and never reach
@@ -272,14 +266,13 @@ public class ColorTile : MonoBehaviour
 		// prevT carries between calls, so the turn-around test compares successive blocks. Calls
 		// made out of order would trigger false turns.
 		prevT = t;
-		float colorT = t * 1.0f;
 
         Color startColor = gameColors[colorStartIndex];
         Color endColor = gameColors[colorEndIndex];
 
         // t is already below 0.99, so the fractional part is t itself. The integer cast never
         // removes anything here.
-        float f = colorT - (int)colorT;
+        float f = t - (int)t;
 
         Color32 pickedColor = Color32.Lerp(startColor, endColor, f);
         if (meshRenderer.materials.Length > 1)
@@ -300,13 +293,13 @@ public class ColorTile : MonoBehaviour
         else
             t = Mathf.Repeat(stackScript.ScoreCount, gameColors.Length);
 
-        // Maps the palette index onto Lerp4's 0..1 range so each stop lands exactly on one colour.
-        // Example: with 4 colours and index 5, Repeat gives 1, and 1/3 * 1 lands on entry 1. With
-        // index 3 this gives t = 1.0, which Lerp4 clamps to 0.98, so the last entry comes out
-        // slightly blended with the one before.
+        // Maps the palette index onto LerpPalette's 0..1 range so each stop lands exactly on one
+        // colour. Example: with 4 colours and index 5, Repeat gives 1, and 1/3 * 1 lands on entry 1.
+        // With index 3 this gives t = 1.0, which LerpPalette clamps to 0.98, so the last entry comes
+        // out slightly blended with the one before.
         t = 1f / (gameColors.Length - 1) * t;
        
-        Color32 pickedColor = Lerp4(gameColors, t);
+        Color32 pickedColor = LerpPalette(gameColors, t);
         if (meshRenderer.materials.Length > 1)
             for (int j = 0; j < meshRenderer.materials.Length; j++)
                 meshRenderer.materials[j].color = pickedColor;
@@ -333,38 +326,38 @@ public class ColorTile : MonoBehaviour
     /// </summary>
     void MaterialToTheTile1(GameObject tile)
     {
-        Vector3 lh_localScale = tile.transform.localScale;
-        Vector3 lh_localPosition = tile.transform.localPosition;
-        MeshRenderer lh_meshRenderer = tile.GetComponent<MeshRenderer>();
-        lh_meshRenderer.materials = tileMaterials;
-        lh_meshRenderer.materials[0].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, 1f);
-        lh_meshRenderer.materials[1].mainTextureScale = new Vector2(lh_localScale.z / 5.5f, 1f);
-        lh_meshRenderer.materials[2].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, lh_localScale.z / 5.5f);
-        float lh_delta;
-        if (lastTileScale.x < lh_localScale.x) {
-            lh_delta = lh_localScale.x - lastTileScale.x;   
-            if (lh_localPosition.x < lastTilePosition.x) {
-                tileMainTextureOffset0.x = tileMainTextureOffset0.x - lh_delta * 0.0909f;
-                tileMainTextureOffset2.x = tileMainTextureOffset2.x - lh_delta * 0.0909f;
+        Vector3 tileScale = tile.transform.localScale;
+        Vector3 tilePosition = tile.transform.localPosition;
+        MeshRenderer meshRenderer = tile.GetComponent<MeshRenderer>();
+        meshRenderer.materials = tileMaterials;
+        meshRenderer.materials[0].mainTextureScale = new Vector2(tileScale.x / 5.5f, 1f);
+        meshRenderer.materials[1].mainTextureScale = new Vector2(tileScale.z / 5.5f, 1f);
+        meshRenderer.materials[2].mainTextureScale = new Vector2(tileScale.x / 5.5f, tileScale.z / 5.5f);
+        float growth;
+        if (lastTileScale.x < tileScale.x) {
+            growth = tileScale.x - lastTileScale.x;   
+            if (tilePosition.x < lastTilePosition.x) {
+                tileMainTextureOffset0.x = tileMainTextureOffset0.x - growth * 0.0909f;
+                tileMainTextureOffset2.x = tileMainTextureOffset2.x - growth * 0.0909f;
             } else {
-                tileMainTextureOffset0.x = tileMainTextureOffset0.x - 2 * (lh_delta * 0.0909f);
-                tileMainTextureOffset2.x = tileMainTextureOffset2.x - 2 * (lh_delta * 0.0909f);   
+                tileMainTextureOffset0.x = tileMainTextureOffset0.x - 2 * (growth * 0.0909f);
+                tileMainTextureOffset2.x = tileMainTextureOffset2.x - 2 * (growth * 0.0909f);   
             }
         }
-        if (lastTileScale.z < lh_localScale.z) {
-            lh_delta = lh_localScale.z - lastTileScale.z; 
-            if (lh_localPosition.z < lastTilePosition.z) {
-                tileMainTextureOffset1.x = tileMainTextureOffset1.x - lh_delta * 0.0909f;
-                tileMainTextureOffset2.y = tileMainTextureOffset2.y - lh_delta * 0.0909f;                
+        if (lastTileScale.z < tileScale.z) {
+            growth = tileScale.z - lastTileScale.z; 
+            if (tilePosition.z < lastTilePosition.z) {
+                tileMainTextureOffset1.x = tileMainTextureOffset1.x - growth * 0.0909f;
+                tileMainTextureOffset2.y = tileMainTextureOffset2.y - growth * 0.0909f;                
             } else {
-                tileMainTextureOffset0.y = tileMainTextureOffset0.y - lh_delta * 0.0909f;
-                tileMainTextureOffset1.y = tileMainTextureOffset1.y - lh_delta * 0.0909f;
-                tileMainTextureOffset2.y = tileMainTextureOffset2.y - 2 * (lh_delta * 0.0909f);  
+                tileMainTextureOffset0.y = tileMainTextureOffset0.y - growth * 0.0909f;
+                tileMainTextureOffset1.y = tileMainTextureOffset1.y - growth * 0.0909f;
+                tileMainTextureOffset2.y = tileMainTextureOffset2.y - 2 * (growth * 0.0909f);  
             }
         }
-        lh_meshRenderer.materials[0].mainTextureOffset = tileMainTextureOffset0;
-        lh_meshRenderer.materials[1].mainTextureOffset = tileMainTextureOffset1;
-        lh_meshRenderer.materials[2].mainTextureOffset = tileMainTextureOffset2;
+        meshRenderer.materials[0].mainTextureOffset = tileMainTextureOffset0;
+        meshRenderer.materials[1].mainTextureOffset = tileMainTextureOffset1;
+        meshRenderer.materials[2].mainTextureOffset = tileMainTextureOffset2;
         // The scale and position are saved so the next block's growth is measured against this
         // one.
         lastTileScale = tile.transform.localScale;
@@ -377,39 +370,39 @@ public class ColorTile : MonoBehaviour
     /// </summary>
     void MaterialToTheTile2(GameObject tile)
     {
-        Vector3 lh_localScale = tile.transform.localScale;
-        Vector3 lh_localPosition = tile.transform.localPosition;
-        MeshRenderer lh_meshRenderer = tile.GetComponent<MeshRenderer>();
-        lh_meshRenderer.materials = tileMaterials;
-        lh_meshRenderer.materials[0].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, 1f);
-        lh_meshRenderer.materials[1].mainTextureScale = new Vector2(1f, lh_localScale.z / 5.5f);
-        lh_meshRenderer.materials[2].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, lh_localScale.z / 5.5f);
-        float lh_delta;
-        if (lastTileScale.x < lh_localScale.x) {
-            lh_delta = lh_localScale.x - lastTileScale.x;   
-            if (lh_localPosition.x < lastTilePosition.x) {
-                tileMainTextureOffset0.x = tileMainTextureOffset0.x - lh_delta * 0.02727f;
-                tileMainTextureOffset2.x = tileMainTextureOffset2.x - lh_delta * 0.02727f;
+        Vector3 tileScale = tile.transform.localScale;
+        Vector3 tilePosition = tile.transform.localPosition;
+        MeshRenderer meshRenderer = tile.GetComponent<MeshRenderer>();
+        meshRenderer.materials = tileMaterials;
+        meshRenderer.materials[0].mainTextureScale = new Vector2(tileScale.x / 5.5f, 1f);
+        meshRenderer.materials[1].mainTextureScale = new Vector2(1f, tileScale.z / 5.5f);
+        meshRenderer.materials[2].mainTextureScale = new Vector2(tileScale.x / 5.5f, tileScale.z / 5.5f);
+        float growth;
+        if (lastTileScale.x < tileScale.x) {
+            growth = tileScale.x - lastTileScale.x;   
+            if (tilePosition.x < lastTilePosition.x) {
+                tileMainTextureOffset0.x = tileMainTextureOffset0.x - growth * 0.02727f;
+                tileMainTextureOffset2.x = tileMainTextureOffset2.x - growth * 0.02727f;
             } else {
-                tileMainTextureOffset0.x = tileMainTextureOffset0.x - lh_delta * 0.1818f;
-                tileMainTextureOffset1.x = tileMainTextureOffset1.x - (Mathf.Abs(lh_delta) * 0.1818f - Mathf.Abs(lh_delta)  * 0.02727f);
-                tileMainTextureOffset2.x = tileMainTextureOffset2.x - lh_delta * 0.1818f;
+                tileMainTextureOffset0.x = tileMainTextureOffset0.x - growth * 0.1818f;
+                tileMainTextureOffset1.x = tileMainTextureOffset1.x - (Mathf.Abs(growth) * 0.1818f - Mathf.Abs(growth)  * 0.02727f);
+                tileMainTextureOffset2.x = tileMainTextureOffset2.x - growth * 0.1818f;
             }
         }
-        if (lastTileScale.z < lh_localScale.z) {
-            lh_delta = lh_localScale.z - lastTileScale.z; 
-            if (lh_localPosition.z < lastTilePosition.z) {
-                tileMainTextureOffset1.y = tileMainTextureOffset1.y - lh_delta * 0.02727f;
-                tileMainTextureOffset2.y = tileMainTextureOffset2.y - lh_delta * 0.02727f;
+        if (lastTileScale.z < tileScale.z) {
+            growth = tileScale.z - lastTileScale.z; 
+            if (tilePosition.z < lastTilePosition.z) {
+                tileMainTextureOffset1.y = tileMainTextureOffset1.y - growth * 0.02727f;
+                tileMainTextureOffset2.y = tileMainTextureOffset2.y - growth * 0.02727f;
             } else {
-                tileMainTextureOffset0.y = tileMainTextureOffset0.y - (Mathf.Abs(lh_delta) * 0.1818f - Mathf.Abs(lh_delta) * 0.02727f);
-                tileMainTextureOffset1.y = tileMainTextureOffset1.y - (lh_delta * 0.1818f);
-                tileMainTextureOffset2.y = tileMainTextureOffset2.y - (lh_delta * 0.1818f);                 
+                tileMainTextureOffset0.y = tileMainTextureOffset0.y - (Mathf.Abs(growth) * 0.1818f - Mathf.Abs(growth) * 0.02727f);
+                tileMainTextureOffset1.y = tileMainTextureOffset1.y - (growth * 0.1818f);
+                tileMainTextureOffset2.y = tileMainTextureOffset2.y - (growth * 0.1818f);                 
             }
         }
-        lh_meshRenderer.materials[0].mainTextureOffset = tileMainTextureOffset0;
-        lh_meshRenderer.materials[1].mainTextureOffset = tileMainTextureOffset1;
-        lh_meshRenderer.materials[2].mainTextureOffset = tileMainTextureOffset2;
+        meshRenderer.materials[0].mainTextureOffset = tileMainTextureOffset0;
+        meshRenderer.materials[1].mainTextureOffset = tileMainTextureOffset1;
+        meshRenderer.materials[2].mainTextureOffset = tileMainTextureOffset2;
         lastTileScale = tile.transform.localScale;
         lastTilePosition = tile.transform.localPosition;
     }
@@ -420,37 +413,36 @@ public class ColorTile : MonoBehaviour
     /// </summary>
     public void colorReducedTileStack1(GameObject tile, float delta, bool isMovingOnX)
     {
-        Vector3 lh_localScale = tile.transform.localScale;
-        Vector3 lh_localPosition = tile.transform.localPosition;
-        MeshRenderer lh_meshRenderer = tile.GetComponent<MeshRenderer>();
-        lh_meshRenderer.materials[0].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, 1f);
-        lh_meshRenderer.materials[1].mainTextureScale = new Vector2(lh_localScale.z / 5.5f, 1f);
-        lh_meshRenderer.materials[2].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, lh_localScale.z / 5.5f);
+        Vector3 tileScale = tile.transform.localScale;
+        MeshRenderer meshRenderer = tile.GetComponent<MeshRenderer>();
+        meshRenderer.materials[0].mainTextureScale = new Vector2(tileScale.x / 5.5f, 1f);
+        meshRenderer.materials[1].mainTextureScale = new Vector2(tileScale.z / 5.5f, 1f);
+        meshRenderer.materials[2].mainTextureScale = new Vector2(tileScale.x / 5.5f, tileScale.z / 5.5f);
 
         if (isMovingOnX) {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(2 * Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(2 * Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset2;            
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(2 * Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(2 * Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset2;            
             }
         } else {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.0909f, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, 2 * Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset2;        
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, 2 * Mathf.Abs(delta) * 0.0909f) + tileMainTextureOffset2;        
             }        
         }
-        tileMainTextureOffset0 = lh_meshRenderer.materials[0].mainTextureOffset;
-        tileMainTextureOffset1 = lh_meshRenderer.materials[1].mainTextureOffset;
-        tileMainTextureOffset2 = lh_meshRenderer.materials[2].mainTextureOffset;
+        tileMainTextureOffset0 = meshRenderer.materials[0].mainTextureOffset;
+        tileMainTextureOffset1 = meshRenderer.materials[1].mainTextureOffset;
+        tileMainTextureOffset2 = meshRenderer.materials[2].mainTextureOffset;
         lastTileScale = tile.transform.localScale;
         lastTilePosition = tile.transform.localPosition;
     }
@@ -460,37 +452,36 @@ public class ColorTile : MonoBehaviour
     /// </summary>
     public void colorReducedTileStack2(GameObject tile, float delta, bool isMovingOnX)
     {
-        Vector3 lh_localScale = tile.transform.localScale;
-        Vector3 lh_localPosition = tile.transform.localPosition;
-        MeshRenderer lh_meshRenderer = tile.GetComponent<MeshRenderer>();
-        lh_meshRenderer.materials[0].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, 1f);
-        lh_meshRenderer.materials[1].mainTextureScale = new Vector2(1f, lh_localScale.z / 5.5f);
-        lh_meshRenderer.materials[2].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, lh_localScale.z / 5.5f);
+        Vector3 tileScale = tile.transform.localScale;
+        MeshRenderer meshRenderer = tile.GetComponent<MeshRenderer>();
+        meshRenderer.materials[0].mainTextureScale = new Vector2(tileScale.x / 5.5f, 1f);
+        meshRenderer.materials[1].mainTextureScale = new Vector2(1f, tileScale.z / 5.5f);
+        meshRenderer.materials[2].mainTextureScale = new Vector2(tileScale.x / 5.5f, tileScale.z / 5.5f);
 
         if (isMovingOnX) {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.02727f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.02727f, 0) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.02727f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.02727f, 0) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.1818f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.1818f - Mathf.Abs(delta) * 0.02727f, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.1818f, 0) + tileMainTextureOffset2;            
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.1818f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.1818f - Mathf.Abs(delta) * 0.02727f, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(delta) * 0.1818f, 0) + tileMainTextureOffset2;            
             }
         } else {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.02727f) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, (Mathf.Abs(delta) * 0.02727f)) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.02727f) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, (Mathf.Abs(delta) * 0.02727f)) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, (Mathf.Abs(delta) * 0.1818f - Mathf.Abs(delta) * 0.02727f)) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.1818f) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, (Mathf.Abs(delta) * 0.1818f)) + tileMainTextureOffset2;        
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, (Mathf.Abs(delta) * 0.1818f - Mathf.Abs(delta) * 0.02727f)) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(delta) * 0.1818f) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, (Mathf.Abs(delta) * 0.1818f)) + tileMainTextureOffset2;        
             }   
         }
-        tileMainTextureOffset0 = lh_meshRenderer.materials[0].mainTextureOffset;
-        tileMainTextureOffset1 = lh_meshRenderer.materials[1].mainTextureOffset;
-        tileMainTextureOffset2 = lh_meshRenderer.materials[2].mainTextureOffset;
+        tileMainTextureOffset0 = meshRenderer.materials[0].mainTextureOffset;
+        tileMainTextureOffset1 = meshRenderer.materials[1].mainTextureOffset;
+        tileMainTextureOffset2 = meshRenderer.materials[2].mainTextureOffset;
         lastTileScale = tile.transform.localScale;
         lastTilePosition = tile.transform.localPosition;
     }
@@ -501,34 +492,33 @@ public class ColorTile : MonoBehaviour
     /// </summary>
     public void MaterialToTheRubble1(GameObject tile, float delta, float localScale, bool isMovingOnX)
     {
-        Vector3 lh_localScale = tile.transform.localScale;
-        Vector3 lh_localPosition = tile.transform.localPosition;
-        MeshRenderer lh_meshRenderer = tile.GetComponent<MeshRenderer>();
-        lh_meshRenderer.materials[0].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, 1f);
-        lh_meshRenderer.materials[1].mainTextureScale = new Vector2(lh_localScale.z / 5.5f, 1f);
-        lh_meshRenderer.materials[2].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, lh_localScale.z / 5.5f);
-        lh_meshRenderer.materials[0].color = lastTileColor;
-        lh_meshRenderer.materials[1].color = lastTileColor;
-        lh_meshRenderer.materials[2].color = lastTileColor;
+        Vector3 tileScale = tile.transform.localScale;
+        MeshRenderer meshRenderer = tile.GetComponent<MeshRenderer>();
+        meshRenderer.materials[0].mainTextureScale = new Vector2(tileScale.x / 5.5f, 1f);
+        meshRenderer.materials[1].mainTextureScale = new Vector2(tileScale.z / 5.5f, 1f);
+        meshRenderer.materials[2].mainTextureScale = new Vector2(tileScale.x / 5.5f, tileScale.z / 5.5f);
+        meshRenderer.materials[0].color = lastTileColor;
+        meshRenderer.materials[1].color = lastTileColor;
+        meshRenderer.materials[2].color = lastTileColor;
         if (isMovingOnX) {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(2 * Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(2 * Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(2 * Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(2 * Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset2;         
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset2;         
             }        
         } else {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, 2 * Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, 2 * Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0,Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset2;        
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.0909f, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0,Mathf.Abs(localScale) * 0.0909f) + tileMainTextureOffset2;        
             }        
         }
     }
@@ -537,34 +527,33 @@ public class ColorTile : MonoBehaviour
     /// </summary>
     public void MaterialToTheRubble2(GameObject tile, float delta, float localScale, bool isMovingOnX)
     {
-        Vector3 lh_localScale = tile.transform.localScale;
-        Vector3 lh_localPosition = tile.transform.localPosition;
-        MeshRenderer lh_meshRenderer = tile.GetComponent<MeshRenderer>();
-        lh_meshRenderer.materials[0].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, 1f);
-        lh_meshRenderer.materials[1].mainTextureScale = new Vector2(1f, lh_localScale.z / 5.5f);
-        lh_meshRenderer.materials[2].mainTextureScale = new Vector2(lh_localScale.x / 5.5f, lh_localScale.z / 5.5f);
-        lh_meshRenderer.materials[0].color = lastTileColor;
-        lh_meshRenderer.materials[1].color = lastTileColor;
-        lh_meshRenderer.materials[2].color = lastTileColor;
+        Vector3 tileScale = tile.transform.localScale;
+        MeshRenderer meshRenderer = tile.GetComponent<MeshRenderer>();
+        meshRenderer.materials[0].mainTextureScale = new Vector2(tileScale.x / 5.5f, 1f);
+        meshRenderer.materials[1].mainTextureScale = new Vector2(1f, tileScale.z / 5.5f);
+        meshRenderer.materials[2].mainTextureScale = new Vector2(tileScale.x / 5.5f, tileScale.z / 5.5f);
+        meshRenderer.materials[0].color = lastTileColor;
+        meshRenderer.materials[1].color = lastTileColor;
+        meshRenderer.materials[2].color = lastTileColor;
         if (isMovingOnX) {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.1818f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.1818f - Mathf.Abs(localScale) * 0.02727f, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.1818f, 0) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.1818f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.1818f - Mathf.Abs(localScale) * 0.02727f, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.1818f, 0) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.02727f, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.02727f, 0) + tileMainTextureOffset2;            
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.02727f, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(Mathf.Abs(localScale) * 0.02727f, 0) + tileMainTextureOffset2;            
             }        
         } else {
             if (delta < 0) {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0,Mathf.Abs(localScale) * 0.1818f - Mathf.Abs(localScale) * 0.02727f) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.1818f) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.1818f) + tileMainTextureOffset2;
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0,Mathf.Abs(localScale) * 0.1818f - Mathf.Abs(localScale) * 0.02727f) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.1818f) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.1818f) + tileMainTextureOffset2;
             } else {
-                lh_meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
-                lh_meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.02727f) + tileMainTextureOffset1;
-                lh_meshRenderer.materials[2].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.02727f) + tileMainTextureOffset2;        
+                meshRenderer.materials[0].mainTextureOffset = new Vector2(0, 0) + tileMainTextureOffset0;
+                meshRenderer.materials[1].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.02727f) + tileMainTextureOffset1;
+                meshRenderer.materials[2].mainTextureOffset = new Vector2(0, Mathf.Abs(localScale) * 0.02727f) + tileMainTextureOffset2;        
             }        
         }
     }
