@@ -86,10 +86,10 @@ public class AchievementsPanelScript : MonoBehaviour {
 
             // The upper bar's fill is hidden until the height passes 275, where slider2 begins.
             if (previousBestHeight > 275) {
-                slider2FillArea.gameObject.SetActive(true);
+                slider2FillArea.SetActive(true);
             } 
             else {
-                slider2FillArea.gameObject.SetActive(false);
+                slider2FillArea.SetActive(false);
             }
             
             // The seen height is saved before the animation runs, so closing the app mid-animation
@@ -304,7 +304,7 @@ public class AchievementsPanelScript : MonoBehaviour {
             slider2.value = Mathf.Clamp(value,275,slider2.maxValue);
 
             if (value > 275) {
-                slider2FillArea.gameObject.SetActive(true);
+                slider2FillArea.SetActive(true);
             } 
 
             // update text             

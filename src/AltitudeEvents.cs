@@ -155,8 +155,8 @@ public class AltitudeEvents : MonoBehaviour
         if (transform.localPosition.y > 230 && transform.localPosition.y < 250.1f)
         {
             RenderSettings.ambientLight = Color.Lerp(ambientColor1, ambientColor2, Mathf.InverseLerp(230, 250, transform.localPosition.y));
-            SpaceLightForStack.intensity = Mathf.InverseLerp(230, 250, transform.localPosition.y) * 1f;
-            stackLight.intensity = Mathf.Clamp(1 - Mathf.InverseLerp(230, 250, transform.localPosition.y) * 1f, .2f, 1);
+            SpaceLightForStack.intensity = Mathf.InverseLerp(230, 250, transform.localPosition.y);
+            stackLight.intensity = Mathf.Clamp(1 - Mathf.InverseLerp(230, 250, transform.localPosition.y), .2f, 1);
         }
         else if (transform.localPosition.y > 250.1f)
         {

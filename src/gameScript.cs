@@ -106,7 +106,7 @@ public class gameScript : ManagerBase {
 	void Update () {
 		if (bannerReady) {
             Debug.Log("Update function 'bannerReady = true' - changing reverseTileButton.transform.position");
-            reverseTileButton.transform.position = new Vector3 (reverseTileButton.transform.position.x, 358f * ((float)Screen.height / (float)1920), 0f);
+            reverseTileButton.transform.position = new Vector3 (reverseTileButton.transform.position.x, 358f * (Screen.height / 1920f), 0f);
 			bannerReady = false;
 		}
 	}
@@ -533,7 +533,7 @@ public class gameScript : ManagerBase {
                 bannerView.Destroy();
                 bannerViewAdLoaded = false;
                 bannerReady = false;
-                reverseTileButton.transform.position = new Vector3(reverseTileButton.transform.position.x, 203.28f * ((float)Screen.height / (float)1920), 0f);
+                reverseTileButton.transform.position = new Vector3(reverseTileButton.transform.position.x, 203.28f * (Screen.height / 1920f), 0f);
                 RequestBanner();
             }
         }
@@ -719,7 +719,7 @@ public class gameScript : ManagerBase {
 
         DataController.data.noAds = true;
         DataController.data.Save();
-        reverseTileButton.transform.position = new Vector3(reverseTileButton.transform.position.x, 203.28f * ((float)Screen.height / (float)1920), 0f);
+        reverseTileButton.transform.position = new Vector3(reverseTileButton.transform.position.x, 203.28f * (Screen.height / 1920f), 0f);
         bannerView.Destroy();
         interstitial.Destroy();
     }
