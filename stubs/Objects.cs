@@ -59,7 +59,6 @@ namespace UnityEngine
         internal bool prefab;
 
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
