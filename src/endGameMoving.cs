@@ -4,12 +4,12 @@ using System.Collections;
 public class endGameMoving : MonoBehaviour
 {
 	//camera end game moving
-	private bool isActive1 = false;
-	private bool isActive2 = false;
-	private Vector3 targetPosition1;
+	private bool isMoving = false;
+	private bool hasArrived = false;
+	private Vector3 targetPosition;
 	private bool direction = false;
 	private gameScript gameScriptReference;
-	private Vector3 velocity1 = Vector3.zero;
+	private Vector3 velocity = Vector3.zero;
 
 	//Use this for initialization
 	void Start () {
@@ -17,22 +17,22 @@ public class endGameMoving : MonoBehaviour
 	}
 
 	public void activate(bool active){
-		isActive1 = active;
-		isActive2 = false;
+		isMoving = active;
+		hasArrived = false;
 		// Height is read when activate is called: 15.2 above the camera at that moment.
-		targetPosition1 = new Vector3 (-38.8f ,Camera.main.transform.position.y + 15.2f, -38.8f);
-		velocity1 = Vector3.zero;
+		targetPosition = new Vector3 (-38.8f ,Camera.main.transform.position.y + 15.2f, -38.8f);
+		velocity = Vector3.zero;
 	}
 
 	void Update (){
-		if (isActive1){
-			// The camera moves towards lower x, so it stops within 0.5 of the target. isActive2
+		if (isMoving){
+			// The camera moves towards lower x, so it stops within 0.5 of the target. hasArrived
 			// keeps it from moving again until activate is called.
-			if (Camera.main.transform.position.x < targetPosition1.x + 0.5f) {
-				isActive2 = true;
-				isActive1 = false;
-			} else if (!isActive2){
-				Camera.main.transform.position = Vector3.SmoothDamp(Camera.main.transform.position, targetPosition1, ref velocity1,  0.75f, 18.5f);
+			if (Camera.main.transform.position.x < targetPosition.x + 0.5f) {
+				hasArrived = true;
+				isMoving = false;
+			} else if (!hasArrived){
+				Camera.main.transform.position = Vector3.SmoothDamp(Camera.main.transform.position, targetPosition, ref velocity,  0.75f, 18.5f);
 			}
 		}
 	}
