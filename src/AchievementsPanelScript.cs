@@ -198,8 +198,6 @@ public class AchievementsPanelScript : MonoBehaviour {
     }
 
     IEnumerator AchievementsPanelStart() {
-        // Waits one frame before touching Camera.main; the existing note says the phone build
-        // crashes otherwise.
         yield return null; // needed to delay camera main, if not the game crashes when launching in phone
 
         float value = previousBestHeight;
@@ -356,10 +354,10 @@ public class AchievementsPanelScript : MonoBehaviour {
     }
 
     /// <summary>
-    /// Despite its name this restores full opacity, undoing a completed QuestionMarkDisappear fade
-    /// before the mark is shown again.
+    /// Restores full opacity, undoing a completed QuestionMarkDisappear fade before the mark is shown
+    /// again.
     /// </summary>
-    void changeQuestionMarkTransparent(GameObject go) {
+    void changeQuestionMarkOpaque(GameObject go) {
         Image img = go.GetComponent<Image>();
         Color tempColor = img.color;
         tempColor.a = 1f;
@@ -451,59 +449,59 @@ public class AchievementsPanelScript : MonoBehaviour {
     /// </summary>
     public void resetBestHeight() {
         airBalloonQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(airBalloonQuestionMark);
+        changeQuestionMarkOpaque(airBalloonQuestionMark);
         airBalloon.SetActive(false);
 
         helicopterQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(helicopterQuestionMark);
+        changeQuestionMarkOpaque(helicopterQuestionMark);
         helicopter.SetActive(false);
 
         planeQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(planeQuestionMark);
+        changeQuestionMarkOpaque(planeQuestionMark);
         plane.SetActive(false);
 
         ISSQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(ISSQuestionMark);
+        changeQuestionMarkOpaque(ISSQuestionMark);
         ISS.SetActive(false);
         ISSText.SetActive(false);
 
         MoonQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(MoonQuestionMark);
+        changeQuestionMarkOpaque(MoonQuestionMark);
         Moon.SetActive(false);
         MoonText.SetActive(false);
         
         MarsQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(MarsQuestionMark);
+        changeQuestionMarkOpaque(MarsQuestionMark);
         Mars.SetActive(false);
         MarsText.SetActive(false);
         
         AsteroidsQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(AsteroidsQuestionMark);
+        changeQuestionMarkOpaque(AsteroidsQuestionMark);
         Asteroids.SetActive(false);
         AsteroidsText.SetActive(false);
         
         JupiterQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(JupiterQuestionMark);
+        changeQuestionMarkOpaque(JupiterQuestionMark);
         Jupiter.SetActive(false);
         JupiterText.SetActive(false);
         
         SaturnQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(SaturnQuestionMark);
+        changeQuestionMarkOpaque(SaturnQuestionMark);
         Saturn.SetActive(false);
         SaturnText.SetActive(false);
         
         UranusQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(UranusQuestionMark);
+        changeQuestionMarkOpaque(UranusQuestionMark);
         Uranus.SetActive(false);
         UranusText.SetActive(false);
         
         NeptuneQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(NeptuneQuestionMark);
+        changeQuestionMarkOpaque(NeptuneQuestionMark);
         Neptune.SetActive(false);
         NeptuneText.SetActive(false);
         
         BlackHoleQuestionMark.SetActive(true);
-        changeQuestionMarkTransparent(BlackHoleQuestionMark);
+        changeQuestionMarkOpaque(BlackHoleQuestionMark);
         BlackHole.SetActive(false);
         BlackHoleText.SetActive(false);
 
