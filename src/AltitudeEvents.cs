@@ -321,8 +321,8 @@ public class AltitudeEvents : MonoBehaviour
             }
         }
 
-        // Setting gameCompleted makes inGame() false, presumably, so this block should run once;
-        // the shown code relies on that state change to avoid restarting the ending every frame.
+        // Setting gameCompleted makes inGame() false, so this block runs once and the ending is not
+        // restarted every frame.
         if (transform.localPosition.y > 1667 && gameScriptReference.inGame())
         {
             GameObject stack = gameScriptReference.newStack;
@@ -340,7 +340,7 @@ public class AltitudeEvents : MonoBehaviour
     IEnumerator GameCompleted(GameObject stack)
     {
         Camera.main.transform.Find("Plane (remove tiles and rubble)").gameObject.SetActive(false);
-        StartCoroutine(GameComletedCameraMoving(stack));
+        StartCoroutine(GameCompletedCameraMoving(stack));
         yield return new WaitForSeconds(2.2f);
 
         
@@ -386,7 +386,7 @@ public class AltitudeEvents : MonoBehaviour
     /// follows Z from 45 degrees at -26.8 to 33.16 at -159. Field of view widens over about 4.5 s
     /// since time grows 0.22 per second.
     /// </summary>
-    IEnumerator GameComletedCameraMoving(GameObject stack)
+    IEnumerator GameCompletedCameraMoving(GameObject stack)
     {
         float currentTime = 0;
         Vector3 currentVelocity = Vector3.zero;

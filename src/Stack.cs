@@ -891,8 +891,7 @@ public class Stack : ManagerBase
         }
 
 
-        endGameMoving p = Camera.main.GetComponent<endGameMoving>();
-        p.activate(true);
+        Camera.main.GetComponent<endGameMoving>().activate(true);
         gameScriptReference.gameOver();
     }
 }
